@@ -123,7 +123,7 @@ namespace VisionDongleFinder
 
     /// <summary>
     /// Maps the module address to a product. For example, 22476 and 22477 both give
-    /// ANALYZER_NETWORK, while 0 or any unlisted address gives UNKNOWN_PRODUCT.
+    /// ANALYZER_NETWORK, while 0 or any unlisted address gives UNKNOWN.
     /// </summary>
     private void SetProgramId ()
     {
@@ -147,7 +147,7 @@ namespace VisionDongleFinder
           break;
 
         default:
-          m_usProductId = (ushort)VisionManager.Product.UNKNOWN_PRODUCT;
+          m_usProductId = (ushort)VisionManager.Product.UNKNOWN;
           break;
       }
     }

@@ -148,10 +148,10 @@ namespace VisionDongleFinder
 
         oFile.FilePos = ADDRESS_PROGRAM_ID;    // adress for Analyzer-, Recorder, Brainpath-"ProgramId"
         // Read fills the field passed by reference. A failed read sets the product to
-        // UNKNOWN_PRODUCT or the licence ID to 0, while the other read still runs.
+        // UNKNOWN or the licence ID to 0, while the other read still runs.
         HaspStatus oStatus = oFile.Read(ref m_usProductId);
         if (oStatus != HaspStatus.StatusOk)
-          m_usProductId = (ushort)VisionManager.Product.UNKNOWN_PRODUCT;
+          m_usProductId = (ushort)VisionManager.Product.UNKNOWN;
 
         oFile.FilePos = ADDRESS_LICENCE_ID;    // adress for Analyzer, Recorder, Brainpath-"License ID"
         oStatus = oFile.Read(ref m_nLicenceId);

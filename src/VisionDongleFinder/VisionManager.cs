@@ -48,6 +48,7 @@ namespace VisionDongleFinder
             ANALYZER_SRM = 20,
             RECORDER_SRM = 21,
             UNKNOWN_SRM = 22,
+            ANALYZER_2_SRM = 23,
         }
         /// <summary>
         /// Keys of a dongle's NetMaxUser map; DisplayDongles reads only ANALYZER_2, to fill the
@@ -57,6 +58,7 @@ namespace VisionDongleFinder
         {
             ANALYZER_TIME_LIMIT = 1,
             RECORDER_TIME_LIMIT = 2,
+            LICENCE_CHECK = 5,
             ANALYZER_FULL = 9,
             RECORDER_FULL = 10,
             ANALYZER_2 = 12
