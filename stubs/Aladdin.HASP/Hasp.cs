@@ -65,7 +65,7 @@ namespace Aladdin.HASP
   {
     public const string KeyInfo = "<haspformat format=\"keyinfo\"/>";
     public const string SessionInfo = "<haspformat format=\"sessioninfo\"/>";
-    public const string KeyFileVariable = "HASP_KEY_FILE";
+    private const string KeyFileVariable = "HASP_KEY_FILE";
 
     private HaspFeature m_oFeature;
     private XmlElement m_oKey;
