@@ -134,12 +134,11 @@ namespace Aladdin.HASP
       switch (FormatName(strFormat))
       {
         case "keyinfo":
-          string strServer = IsNetworkKey(m_oKey)
-            ? "<serveraddress><address>" + m_oKey.GetAttribute("serveraddress") + "</address></serveraddress>"
-            : string.Empty;
-          strInfo = "<hasp_info><keyinfo><haspid>" + m_oKey.GetAttribute("id") + "</haspid>" +
-                    "<nethasptype>" + (IsNetworkKey(m_oKey) ? m_oKey.GetAttribute("nethasptype") : "0") + "</nethasptype>" +
-                    strServer + "</keyinfo></hasp_info>";
+          string strReach = IsNetworkKey(m_oKey)
+            ? "<nethasptype>" + m_oKey.GetAttribute("nethasptype") + "</nethasptype>" +
+              "<serveraddress><address>" + m_oKey.GetAttribute("serveraddress") + "</address></serveraddress>"
+            : "<nethasptype>0</nethasptype>";
+          strInfo = "<hasp_info><keyinfo><haspid>" + m_oKey.GetAttribute("id") + "</haspid>" + strReach + "</keyinfo></hasp_info>";
           return HaspStatus.StatusOk;
         case "sessioninfo":
           strInfo = "<hasp_info><session>" +
