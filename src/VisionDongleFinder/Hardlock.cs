@@ -175,13 +175,13 @@ namespace VisionDongleFinder
     }
 
     /// <summary>
-    /// The expression is true for every module address except MODUL_ADDRESS_SERVER. So only the
-    /// server address makes a network dongle, and only then is the server text set to "n.a.".
+    /// The server and the net module addresses make a network dongle, and only then is the server
+    /// text set to "n.a.".
     /// </summary>
     private void SetNetworkData()
     {
       // set local/network dongle
-      m_bLocalDongle = m_usModulAddress != MODUL_ADDRESS_SERVER || m_usModulAddress == MODUL_ADDRESS_NET;
+      m_bLocalDongle = m_usModulAddress != MODUL_ADDRESS_SERVER && m_usModulAddress != MODUL_ADDRESS_NET;
 
       if (!m_bLocalDongle)
         m_strServerIP = "n.a.";

@@ -21,8 +21,8 @@ namespace VisionDongleFinder
 
 		public override Dictionary<ulong, Dongle> GetDongles(bool bLocal, bool bRemote)
 		{
-            // With neither mode enabled in settings this returns null, not an empty dictionary.
-            if (!Properties.Settings.Default.bLocal && !Properties.Settings.Default.bRemote)
+            // With neither mode asked for this returns null, not an empty dictionary.
+            if (!bLocal && !bRemote)
                 return null;
 			
             Hardlock oHasp = new Hardlock();
@@ -34,9 +34,9 @@ namespace VisionDongleFinder
 				currentDevice = (ushort)Device.DONT_CARE;
                 // Both flags on gives DONT_CARE (3), only local gives LOCAL_DEVICE (1), only
                 // network gives NET_DEVICE (2).
-                if (!Properties.Settings.Default.bLocal || !Properties.Settings.Default.bRemote)
+                if (!bLocal || !bRemote)
                 {                   
-                    currentDevice = Properties.Settings.Default.bLocal ? (ushort)Device.LOCAL_DEVICE : (ushort)Device.NET_DEVICE;
+                    currentDevice = bLocal ? (ushort)Device.LOCAL_DEVICE : (ushort)Device.NET_DEVICE;
                 } 
 				foreach( ushort guard in Enum.GetValues(typeof(Licence)) )
 				{

@@ -178,10 +178,10 @@ namespace VisionDongleFinder
       XmlDocument oDoc = new XmlDocument();
       String sInformation = String.Empty;
       HaspStatus oStatus = oHasp.GetSessionInfo(Hasp.KeyInfo, ref sInformation);
-      oDoc.LoadXml(sInformation);
       
       if (oStatus != HaspStatus.StatusOk)
         return;
+      oDoc.LoadXml(sInformation);
 
       ushort usType = System.Convert.ToUInt16(oDoc.GetElementsByTagName("nethasptype")[0].InnerText);
       if (usType > 0)

@@ -229,10 +229,12 @@ namespace VisionDongleFinder
       XmlDocument oDoc = new XmlDocument();
       String sInformation = String.Empty;
       HaspStatus oStatus = oHasp.GetSessionInfo(Hasp.KeyInfo, ref sInformation);
-      oDoc.LoadXml(sInformation);
 
       if (oStatus == HaspStatus.StatusOk)
+      {
+        oDoc.LoadXml(sInformation);
         ulHaspId = System.Convert.ToUInt64(oDoc.GetElementsByTagName("haspid")[0].InnerText);
+      }
       
       return ulHaspId;
     }

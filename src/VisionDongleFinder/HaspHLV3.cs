@@ -30,8 +30,8 @@ namespace VisionDongleFinder
     }
 
     /// <summary>
-    /// Logs in by itself with the default feature, scoped to this one id. If that login fails,
-    /// nothing is loaded and only the vendor code and id are set.
+    /// Logs in by itself with the default feature, scoped to this one id, and logs out after
+    /// loading. If that login fails, nothing is loaded and only the vendor code and id are set.
     /// </summary>
     public HaspHLV3(String strVendorCode, ulong ulHaspId) 
     {
@@ -47,7 +47,10 @@ namespace VisionDongleFinder
       HaspStatus usLogin = oHasp.Login(strVendorCode, sScope);
 
       if (usLogin == HaspStatus.StatusOk)
+      {
         InitHaspHLV3(oHasp);
+        oHasp.Logout();
+      }
     }
     #endregion
 

@@ -150,13 +150,13 @@ namespace VisionDongleFinder
                 return;
             }
             //Dongle scan                       
+            m_aDongleList.Clear();
             if (Properties.Settings.Default.bHaspHL == true)
             {
                 HelpHandler.WriteToLogfile("Scan HaspHL V2/3 started ...");
                 // Assignment replaces the whole list with the HaspHL result, so this branch must
                 // run before the Hardlock one or Hardlock entries would be dropped. When bHaspHL
-                // is false the list is not replaced, and Hardlock entries are added to its current
-                // contents.
+                // is false the list, cleared above, takes only the Hardlock entries.
                 m_aDongleList = m_HaspHL.GetDongles(Properties.Settings.Default.bLocal, Properties.Settings.Default.bRemote);
                 HelpHandler.WriteToLogfile("Scan HaspHL V2/3 End");
             }

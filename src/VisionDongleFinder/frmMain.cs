@@ -138,8 +138,10 @@ namespace VisionDongleFinder
 			}
 			catch( Exception ex )
 			{
-				// Any scan error is logged and shown in full, and the finally block restores the
-				// cursor either way.
+				// Any scan error is logged and shown in full, export is turned off since the list
+				// was cleared, and the finally block restores the cursor either way.
+				exportToolStripMenuItem.Enabled = false;
+				saveInfoToFileToolStripMenuItem.Enabled = false;
 				HelpHandler.WriteToLogfile( "Error: " + ex.ToString() );
 				UserMessages.DisplayError( ex.ToString() );
 			}

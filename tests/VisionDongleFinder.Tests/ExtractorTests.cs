@@ -64,12 +64,15 @@ namespace VisionDongleFinder.Tests
         }
 
         [Fact]
-        public void Extract_DeletesAFileWhoseHashDoesNotMatch_AndAnUnreadableArchiveFails()
+        public void Extract_CreatesTheSubfolders_DeletesAFileWhoseHashDoesNotMatch_AndAnUnreadableArchiveFails()
         {
             MemoryArchive oArchive = new MemoryArchive();
             foreach (string strName in new[] { "DialogCaption", "DialogMessageIntro", "DialogMessageSuccess", "ExecuteFile" })
                 oArchive.Resources[strName] = Encoding.UTF8.GetBytes(strName);
-            oArchive.Resources["FileResourceMaster"] = Encoding.UTF8.GetBytes("a.txt\n5\n25\n" + new DateTime(2020, 1, 1).Ticks + "\nnot the hash\n");
+            string strHash;
+            using (SHA256 oHash = SHA256.Create())
+                strHash = Convert.ToBase64String(oHash.ComputeHash(Encoding.UTF8.GetBytes("hello")));
+            oArchive.Resources["FileResourceMaster"] = Encoding.UTF8.GetBytes("sub/a.txt\n5\n25\n" + new DateTime(2020, 1, 1).Ticks + "\n" + strHash + "\n");
             MemoryStream oPacked = new MemoryStream();
             using (GZipStream oZip = new GZipStream(oPacked, CompressionMode.Compress))
                 oZip.Write(Encoding.UTF8.GetBytes("hello"), 0, 5);
@@ -78,6 +81,12 @@ namespace VisionDongleFinder.Tests
             string strHashInfo = null, strResult = null;
 
             List<string> aDialogs = Fixture.CloseDialogs(() => strResult = ExtractContent.ExtractFileContent(oArchive, true, strTarget, out strHashInfo));
+            Assert.Equal("ExecuteFile", strResult);
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(strTarget, "sub", "a.txt")));
+
+            oArchive.Resources["FileResourceMaster"] = Encoding.UTF8.GetBytes("a.txt\n5\n25\n" + new DateTime(2020, 1, 1).Ticks + "\nnot the hash\n");
+            strTarget = NewFolder();
+            aDialogs = Fixture.CloseDialogs(() => strResult = ExtractContent.ExtractFileContent(oArchive, true, strTarget, out strHashInfo));
 
             Assert.Equal("", strResult);
             Assert.False(File.Exists(Path.Combine(strTarget, "a.txt")));
@@ -94,7 +103,7 @@ namespace VisionDongleFinder.Tests
             Fixture.Use(Fixture.HaspKeys, Fixture.Hardlocks);
             string strTemp = NewFolder();
             Directory.CreateDirectory(strTemp);
-            ProcessStartInfo oStart = new ProcessStartInfo("mono", "\"" + Path.Combine(m_strBin, "ZensaLor.CompiledExtractor.exe") + "\"");
+            ProcessStartInfo oStart = new ProcessStartInfo("mono", "\"" + Path.Combine(m_strBin, "ZensaLor.CompiledExtractor.exe") + "\" -archive:quiet --for-the-program");
             oStart.UseShellExecute = false;
             oStart.EnvironmentVariables["TMPDIR"] = strTemp;
 
@@ -113,7 +122,7 @@ namespace VisionDongleFinder.Tests
 
                 Thread.Sleep(2000);
                 Assert.False(oExtractor.HasExited);
-                Process oKill = Process.Start("pkill", "-f \"" + strFolder + "/VisionDongleFinder.exe\"");
+                Process oKill = Process.Start("pkill", "-f \"" + strFolder + "/VisionDongleFinder.exe --for-the-program\"");
                 oKill.WaitForExit();
                 Assert.Equal(0, oKill.ExitCode);
                 Assert.True(oExtractor.WaitForExit(30000));

@@ -123,6 +123,7 @@ namespace VisionDongleFinder.Tests
 
             VisionManager oManager = new VisionManager();
             oManager.StartScan();
+            oManager.StartScan();
             Assert.Equal(new ulong[] { 22475, 22477 }, oManager.DongleList.Keys.OrderBy(k => k));
         }
 

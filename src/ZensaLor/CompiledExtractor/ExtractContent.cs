@@ -77,6 +77,7 @@ namespace ZensaLor.CompiledExtractor
                 for (int i = 0; i < file_info.Count / 5; i++)
                 {
                     string sFilePath = Path.Combine(sTargetDirectory, file_info[i * 5]);
+                    Directory.CreateDirectory(Path.GetDirectoryName(sFilePath));
                     byte[] accHash;
                     // Entry i maps to the resource named "FileResource" + i, so the order of the
                     // master list must match the resource numbering.

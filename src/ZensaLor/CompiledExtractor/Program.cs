@@ -72,7 +72,7 @@ namespace ZensaLor.CompiledExtractor
                         Process process = new Process();
                         // The packaged program runs only from a temporary folder. An explicit
                         // target directory leaves the files in place without starting anything.
-                        process.StartInfo = new ProcessStartInfo(Path.Combine(sTargetDirectory, sFileToExecute));
+                        process.StartInfo = new ProcessStartInfo(Path.Combine(sTargetDirectory, sFileToExecute), sCommandLine);
                         process.StartInfo.UseShellExecute = true;
                         process.StartInfo.WorkingDirectory = sTargetDirectory;
                         process.Start();
