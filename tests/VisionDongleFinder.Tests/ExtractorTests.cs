@@ -81,6 +81,7 @@ namespace VisionDongleFinder.Tests
             string strHashInfo = null, strResult = null;
 
             List<string> aDialogs = Fixture.CloseDialogs(() => strResult = ExtractContent.ExtractFileContent(oArchive, true, strTarget, out strHashInfo));
+            Assert.Empty(aDialogs);
             Assert.Equal("ExecuteFile", strResult);
             Assert.Equal("hello", File.ReadAllText(Path.Combine(strTarget, "sub", "a.txt")));
 
