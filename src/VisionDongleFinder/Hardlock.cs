@@ -154,9 +154,9 @@ namespace VisionDongleFinder
 
     public override Image GetDongleImage()
     {
-      // Port type 1 is set by Login when the port number is 0. It shows the USB picture whatever
+      // Port type USB is set by Login when the port number is 0. It shows the USB picture whatever
       // the module address is; only other port types choose a picture by module address.
-      if (m_usPortType == 1)
+      if (m_usPortType == (ushort)DongleManager.Port.USB)
         return Resources.hardlock_usb;
 
       switch (m_usModulAddress)
@@ -204,15 +204,15 @@ namespace VisionDongleFinder
 
       m_usModulAddress = usModulAddress;
 
-      // A port number of 0 means USB, stored as type 1. Any other number is type 2, and GetPort
+      // A port number of 0 means USB, stored as USB. Any other number is PARALLEL, and GetPort
       // then shows it as hex.
       ushort usPort = HL_PORTINF();
       m_strPortAddress = String.Format("0x{0:x4}", usPort); //add for HL_PortDevice
 
       if (usPort == 0x0000)
-        m_usPortType = 1;
+        m_usPortType = (ushort)DongleManager.Port.USB;
       else
-        m_usPortType = 2;
+        m_usPortType = (ushort)DongleManager.Port.PARALLEL;
 
 
       // At this point the login has already succeeded, so the module address and port stay set
@@ -236,12 +236,12 @@ namespace VisionDongleFinder
     }
 
     /// <summary>
-    /// Shows "USB" for type 1. Otherwise it shows the hex string from Login, which is empty if
+    /// Shows "USB" for the USB port type. Otherwise it shows the hex string from Login, which is empty if
     /// Login never succeeded.
     /// </summary>
     public override string GetPort()
     {
-      if (m_usPortType == 1)
+      if (m_usPortType == (ushort)DongleManager.Port.USB)
         return "USB";
       
       return m_strPortAddress.ToString();

@@ -16,7 +16,7 @@ namespace VisionDongleFinder
     public HaspHLV2(Hasp oHasp, String strVendorCode, ulong ulHaspId)
     {
       m_strVendorCode = strVendorCode;
-      m_usPortType = 1;// USB Port
+      m_usPortType = (ushort)DongleManager.Port.USB;
       m_ulHaspId = ulHaspId;
       
       m_fVersion = 2.16f;

@@ -58,7 +58,7 @@ namespace VisionDongleFinder
 
     private void InitHaspHLV3(Hasp oHasp)
     {
-      m_usPortType = 1;// USB Port
+      m_usPortType = (ushort)DongleManager.Port.USB;
       // Main data needs only the id. Memory data must come before the SRM scan so that the scan
       // can override the product ID read from memory.
       LoadMainData();
