@@ -25,9 +25,9 @@ namespace VisionDongleFinder
             if (!bLocal && !bRemote)
                 return null;
 			
-            Hardlock oHasp = new Hardlock();
+            Hardlock oHardlock = new Hardlock();
 			Dictionary<ulong, Dongle> mDongles = new Dictionary<ulong, Dongle>();
-			ushort currentDevice, hasplock;
+			ushort currentDevice, usStatus;
 
 			try 
 			{
@@ -40,14 +40,14 @@ namespace VisionDongleFinder
                 } 
 				foreach( ushort guard in Enum.GetValues(typeof(Licence)) )
 				{
-					hasplock = oHasp.Login( guard, currentDevice );
-					switch( hasplock )
+					usStatus = oHardlock.Login( guard, currentDevice );
+					switch( usStatus )
 					{
 						// Only a login result of 0 keeps a dongle; each code is tried once, so
 						// keys never repeat, and Logout follows every attempt.
-						case 0: mDongles.Add( guard, new Hardlock( oHasp ) ); break;
+						case 0: mDongles.Add( guard, new Hardlock( oHardlock ) ); break;
 					}
-					oHasp.Logout();
+					oHardlock.Logout();
 				}
 			}
 			catch( DllNotFoundException ex )

@@ -147,9 +147,9 @@ namespace VisionDongleFinder
       Hasp oHasp = new Hasp(oFeature);
       // Only two statuses are handled. A missing API library is logged and thrown to the caller. A
       // successful login creates or extends a dongle. Every other status is ignored.
-      HaspStatus usStatus = oHasp.Login(VENDOR_CODE);
+      HaspStatus oStatus = oHasp.Login(VENDOR_CODE);
 
-      switch (usStatus)
+      switch (oStatus)
       {
         case HaspStatus.NoApiDylib:
           string strMessage = "Don't found Libary " + HASP_DLL;

@@ -44,9 +44,9 @@ namespace VisionDongleFinder
                       "</haspscope>";
       HaspFeature oFeature = HaspFeature.Default;
       Hasp oHasp = new Hasp(oFeature);
-      HaspStatus usLogin = oHasp.Login(strVendorCode, sScope);
+      HaspStatus oStatus = oHasp.Login(strVendorCode, sScope);
 
-      if (usLogin == HaspStatus.StatusOk)
+      if (oStatus == HaspStatus.StatusOk)
       {
         InitHaspHLV3(oHasp);
         oHasp.Logout();

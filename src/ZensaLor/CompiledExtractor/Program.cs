@@ -31,7 +31,7 @@ namespace ZensaLor.CompiledExtractor
 
             // The temp folder is deleted on exit only when no target directory was given, since
             // only then does the folder belong to this run.
-            bool m_bRemoveOnExit = true;
+            bool bRemoveOnExit = true;
             bool bQuiet;
             string sTargetDirectory;
             Assembly asm = Assembly.GetExecutingAssembly();
@@ -49,7 +49,7 @@ namespace ZensaLor.CompiledExtractor
             if (string.IsNullOrEmpty(sTargetDirectory))
                 sTargetDirectory = Path.Combine(System.IO.Path.GetTempPath(), "ZensaLorExtractor_" + System.Guid.NewGuid().ToString());
             else
-                m_bRemoveOnExit = false; // We are told were to put the files, we should not delete them on exit.
+                bRemoveOnExit = false; // We are told were to put the files, we should not delete them on exit.
             try
             {
                 // Execute the extraction
@@ -60,7 +60,7 @@ namespace ZensaLor.CompiledExtractor
 
                 if (sFileToExecute != "")
                 {
-                    if (m_bRemoveOnExit)
+                    if (bRemoveOnExit)
                     {
                         // Create a security file for the exe that lists the SHA-256 hashes of the extracted files.
                         HashAlgorithm hash = new SHA256Managed();
@@ -93,7 +93,7 @@ namespace ZensaLor.CompiledExtractor
             {
                 // This runs after success, failure or an exception, so a temporary folder is
                 // always cleaned up.
-                if (m_bRemoveOnExit)
+                if (bRemoveOnExit)
                     SafelyDeleteDirectory(sTargetDirectory);
             }
 
