@@ -244,7 +244,7 @@ namespace VisionDongleFinder
       if (m_usPortType == (ushort)DongleManager.Port.USB)
         return "USB";
       
-      return m_strPortAddress.ToString();
+      return m_strPortAddress;
     }
   }
 }

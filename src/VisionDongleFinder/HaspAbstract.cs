@@ -130,7 +130,7 @@ namespace VisionDongleFinder
       }
       catch (Exception oEx)
       {
-        HelpHandler.WriteToLogfile("Error: " + oEx.Message.ToString());
+        HelpHandler.WriteToLogfile("Error: " + oEx.Message);
       }
     }
 
@@ -162,7 +162,7 @@ namespace VisionDongleFinder
       }
       catch (FormatException oEx)
       {
-        HelpHandler.WriteToLogfile("Error: " + oEx.Message.ToString());
+        HelpHandler.WriteToLogfile("Error: " + oEx.Message);
       }
     }
 
@@ -203,7 +203,7 @@ namespace VisionDongleFinder
         }
         catch(Exception oEx) 
         {
-          HelpHandler.WriteToLogfile("Error: " + oEx.Message.ToString());
+          HelpHandler.WriteToLogfile("Error: " + oEx.Message);
         }
 
       }
@@ -241,7 +241,7 @@ namespace VisionDongleFinder
       }
       catch(Exception oEx) 
       {
-        HelpHandler.WriteToLogfile("Error: " + oEx.Message.ToString());
+        HelpHandler.WriteToLogfile("Error: " + oEx.Message);
       }
     }
 
@@ -295,7 +295,7 @@ namespace VisionDongleFinder
       if (time_span.Days < 0)
       {
         foreach (int feature in FeatureList)
-          if (feature != (int)VisionManager.Feature.ANALYZER_2 && (ushort)feature > (ushort)VisionManager.Feature.LICENCE_CHECK)
+          if (feature != (int)VisionManager.Feature.ANALYZER_2 && feature > (int)VisionManager.Feature.LICENCE_CHECK)
             return "unlimited";
 
         return "expired";
@@ -309,8 +309,7 @@ namespace VisionDongleFinder
     {
       // Chooses the picture by product ID. UpdateAnalyzer2Products and the SRM scan must already
       // have run so their product IDs are used. ANALYZER_2_SRM is not listed and falls to UNKNOWN.
-      VisionManager.Product oProductId = (VisionManager.Product)ProductId;
-      switch (oProductId)
+      switch ((VisionManager.Product)ProductId)
       {
         case VisionManager.Product.ANALYZER_PROFESSIONAL:
         case VisionManager.Product.ANALYZER_2_PROFESSIONAL:

@@ -42,8 +42,7 @@ namespace VisionDongleFinder
                       "<haspscope>" +
                       "    <hasp id=\"" + m_ulHaspId + "\" />" +
                       "</haspscope>";
-      HaspFeature oFeature = HaspFeature.Default;
-      Hasp oHasp = new Hasp(oFeature);
+      Hasp oHasp = new Hasp(HaspFeature.Default);
       HaspStatus oStatus = oHasp.Login(strVendorCode, sScope);
 
       if (oStatus == HaspStatus.StatusOk)
