@@ -204,8 +204,8 @@ namespace VisionDongleFinder
 
       m_usModulAddress = usModulAddress;
 
-      // A port number of 0 means USB, stored as USB. Any other number is PARALLEL, and GetPort
-      // then shows it as hex.
+      // A port number of 0 means USB. Any other number is stored as PARALLEL, and GetPort then
+      // shows it as hex.
       ushort usPort = HL_PORTINF();
       m_strPortAddress = String.Format("0x{0:x4}", usPort); //add for HL_PortDevice
 
@@ -236,8 +236,8 @@ namespace VisionDongleFinder
     }
 
     /// <summary>
-    /// Shows "USB" for the USB port type. Otherwise it shows the hex string from Login, which is empty if
-    /// Login never succeeded.
+    /// Shows "USB" for the USB port type. Otherwise it shows the hex string from Login, which is
+    /// empty if Login never succeeded.
     /// </summary>
     public override string GetPort()
     {
